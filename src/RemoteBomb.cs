@@ -1,0 +1,25 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class RemoteBomb : Bomb
+{
+    void FixedUpdate()
+    {
+        if(!bm.ongoing) Destroy(this.gameObject);
+        // 設置してから押せるまでに少し時間差を設けないと、
+        // 設置した瞬間にスペースバーの入力応答が上手くいかない
+        if(Input.GetKeyDown(KeyCode.Space))
+        {
+            // Each Space press starts its own wait, and Burst follows 0.1 s later.
+            StartCoroutine(Wait());
+        }
+    }
+
+    // 起爆までタメを作る
+    IEnumerator Wait()
+    {
+        yield return new WaitForSeconds(0.1f);
+        Burst();
+    }
+}
