@@ -44,7 +44,7 @@ public static class Host
             case "release": Input.Set(0, false); Engine.Frame(); break;
             case "click": Run("press"); Run("release"); break;
             case "call": Call(w[1], w[2], w.Length > 3 ? w[3] : null); break;
-            case "load": Time.timeScale = 1f; Engine.Load(w[1]); Engine.Frame(); break;
+            case "load": Time.timeScale = 1f; Engine.Load(w[1]); break;
             case "type":
                 TMP_InputValidator v = w[1] == "phone" ? new TMP_PhoneNumberValidator() : new TMP_DigitValidator();
                 string text = "";

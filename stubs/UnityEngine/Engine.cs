@@ -52,6 +52,7 @@ namespace UnityEngine
             try { scenes[name](); }
             finally { building = false; }
             foreach (GameObject o in objects.ToArray()) Made(o);
+            Broadcast("Start");
         }
 
         public static void Frame()
