@@ -88,6 +88,13 @@ static class Game
         throw new ArgumentException(name);
     }
 
+    // Moves the mouse over the floor point (x, z), at the player's barrel height.
+    public static string Aim(float x, float z)
+    {
+        Vector2 p = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(x, 0, z));
+        return Run(FormattableString.Invariant($"mouse {p.x} {p.y}"));
+    }
+
     // Puts a scene object's body at a point of the floor.
     public static void Place(GameObject body, float x, float z) => body.transform.position = new Vector3(x, 0, z);
 }
