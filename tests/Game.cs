@@ -68,6 +68,25 @@ static class Game
         return t.gameObject;
     }
 
+    // The enemy tank as a target that stands still: its script is off once it has started.
+    public static GameObject Target(float x, float z)
+    {
+        GameObject body = Body("Enemies/Enemy");
+        body.GetComponent<Tank>().enabled = false;
+        Place(body, x, z);
+        return body;
+    }
+
+    // Title, the garage's equip call (such as "ChangeEquipedShot 13"), then a quiet battle.
+    public static void Equip(int best, string call)
+    {
+        Start("Title", best);
+        Run("call EquipPanel ShowPanel", "call EquipPanel " + call, "call TitleManager StartGame");
+        Body("Enemies/Enemy").SetActive(false);
+        Named("Cannon").SetActive(false);
+        Run("wait 2.5");
+    }
+
     public static GameObject Body(string path) => Named(path).transform.Find("body").gameObject;
     public static string Text(string path) => Named(path).GetComponent<TMP_Text>().text;
     public static int Count(string path) => Named(path).transform.childCount;

@@ -1,0 +1,114 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ShotTests
+{
+    static BattleManager Manager => GameObject.Find("BattleManager").GetComponent<BattleManager>();
+
+    [Fact]
+    public void ShellBouncesOnceThenBurstsAtTheNextWall()
+    {
+        Game.Battle();
+        Game.Aim(-25, 20);
+        Game.Run("click");
+        Transform shot = Game.Named("Player/shot_parent").transform.GetChild(0);
+        string said = Game.Run("wait 3");
+        Assert.Contains("sound reflect", said);
+        Assert.True(shot.forward.z < -0.9f);
+        said += Game.Run("wait 2");
+        Assert.False(shot);
+        Assert.Contains("sound shot", said);
+        Assert.Single(said.Split('\n'), l => l == "sound reflect");
+    }
+
+    [Fact]
+    public void ShellDestroysAnEnemyAndClearsTheStage()
+    {
+        Game.Battle(quiet: false);
+        Game.Place(Game.Body("Enemies/Enemy"), -20, -3);
+        Game.Aim(-20, 0);
+        string said = Game.Run("click", "wait 1");
+        Assert.Equal(0, Game.Count("Enemies"));
+        Assert.Contains("sound enemyExplosion", said);
+        Assert.Contains("sound clear", said);
+        Assert.Equal("STAGE\n CLEAR!", Game.Text("Canvas/EndPanel/EndText"));
+        Assert.True(Game.Named("Canvas/EndPanel/NextButton").activeSelf);
+        Assert.False(Game.Named("Canvas/EndPanel/ResetButton").activeSelf);
+    }
+
+    [Fact]
+    public void ShellTakesOneDurabilityFromACannonAndFiveDestroyIt()
+    {
+        Game.Battle();
+        Game.Named("Cannon").SetActive(true);
+        Cannon cannon = Game.Named("Cannon/cannon").GetComponent<Cannon>();
+        Game.Aim(22, -15);
+        Game.Run("click", "wait 3");
+        Assert.Equal(4, cannon.durability);
+        Game.Run("click", "click", "click", "click", "wait 3");
+        Assert.Equal(0, cannon.durability);
+        Assert.Equal(new Vector3(10, 0.1f, 10), Game.Named("Cannon/outer_circle").transform.localScale);
+        Assert.Equal(new Vector3(10, 0.1f, 10), Game.Named("Cannon/inner_circle").transform.localScale);
+    }
+
+    [Fact]
+    public void BombBlinksThenBurstsDestroyingWhatIsWithinEight()
+    {
+        Game.Battle();
+        GameObject enemy = Game.Body("Enemies/Enemy");
+        enemy.SetActive(true);
+        Game.Target(-5, -9);
+        Game.Place(Game.Body("Player"), 0, -8);
+        Assert.Contains("sound setBomb", Game.Run("key Space"));
+        Game.Place(Game.Body("Player"), 6, -8);
+        Game.Run("key Space", "key Space");
+        Assert.Equal(2, Game.Count("Player/bomb_parent"));
+        Game.Place(Game.Body("Player"), 20, -20);
+        Transform bomb = Game.Named("Player/bomb_parent").transform.GetChild(0);
+        Game.Run("wait 4.5");
+        Assert.Equal("danger", bomb.Find("Sphere").GetComponent<MeshRenderer>().material.name);
+        string said = Game.Run("wait 4.5");
+        Assert.Contains("sound explosion", said);
+        Assert.Equal(0, Game.Count("Player/bomb_parent"));
+        Assert.Null(GameObject.Find("BreakableWall"));
+        Assert.False(enemy);
+        Assert.True(Manager.alivePlayer);
+    }
+
+    [Fact]
+    public void ShotSetsABombOffAndBothVanishWhenTheBattleStops()
+    {
+        Game.Battle();
+        Game.Run("key Space");
+        Game.Place(Game.Body("Player"), -20, -3);
+        Game.Aim(-20, -15);
+        string said = Game.Run("click", "wait 0.5");
+        Assert.Contains("sound explosion", said);
+        Assert.Equal(0, Game.Count("Player/bomb_parent"));
+        Assert.Equal(0, Game.Count("Player/shot_parent"));
+
+        Game.Run("key Space", "click");
+        Game.Place(Game.Body("Player"), 20, 20);
+        Object.Destroy(Game.Named("Enemies/Enemy"));
+        Game.Run("wait 0.1");
+        Assert.False(Manager.ongoing);
+        Assert.Equal(0, Game.Count("Player/bomb_parent"));
+        Assert.Equal(0, Game.Count("Player/shot_parent"));
+    }
+
+    [Fact]
+    public void RemoteBombGoesOffOnTheNextSpace()
+    {
+        Game.Equip(8, "ChangeEquipedBomb 8");
+        Game.Run("key Space");
+        Assert.Equal(1, Game.Count("Player/bomb_parent"));
+        Game.Place(Game.Body("Player"), 10, -20);
+        Game.Run("wait 5");
+        Assert.Equal(1, Game.Count("Player/bomb_parent"));
+        Game.Run("key Space");
+        Assert.Equal(1, Game.Count("Player/bomb_parent"));
+        Assert.Contains("sound explosion", Game.Run("wait 0.1"));
+        Assert.Equal(0, Game.Count("Player/bomb_parent"));
+    }
+}
