@@ -19,7 +19,7 @@ public class BossEnemy : AlternativeEnemy
                 }
                 else
                 {
-                    cor = StartCoroutine(DirectionalSearch(barrel.transform.forward));
+                    cor = StartCoroutine(DirectionalSearch(barrel.transform.position + barrel.transform.forward));
                 }
             }
             else

@@ -36,7 +36,7 @@ public class Enemy : Tank
         {
             if (capturing)
             {
-                cor = StartCoroutine(DirectionalSearch(barrel.transform.forward));
+                cor = StartCoroutine(DirectionalSearch(barrel.transform.position + barrel.transform.forward));
             }
             else
             {

@@ -32,7 +32,7 @@ public class MoveEnemy : Enemy
                 // プレイヤー捕捉時
                 if(tracking) cor = StartCoroutine(DirectionalSearch(player.position));
                 // プレイヤーロスト時
-                else cor = StartCoroutine(DirectionalSearch(barrel.transform.forward));
+                else cor = StartCoroutine(DirectionalSearch(barrel.transform.position + barrel.transform.forward));
             }
             // 捕捉していないとき
             else cor = StartCoroutine(RandomSearch());
