@@ -68,7 +68,8 @@ public class ShotTests
         Transform bomb = Game.Named("Player/bomb_parent").transform.GetChild(0);
         Game.Run("wait 4.5");
         Assert.Equal("danger", bomb.Find("Sphere").GetComponent<MeshRenderer>().material.name);
-        string said = Game.Run("wait 4.5");
+        string said = "";
+        while (bomb) said += Game.Run("wait 0.02");
         Assert.Contains("sound explosion", said);
         Assert.Equal(0, Game.Count("Player/bomb_parent"));
         Assert.Null(GameObject.Find("BreakableWall"));

@@ -43,7 +43,7 @@ namespace UnityEngine
         public static void Load(string name)
         {
             pendingScene = null;
-            foreach (GameObject o in objects.ToArray()) Kill(o, false);
+            foreach (GameObject o in objects.ToArray()) Kill(o);
             objects.Clear();
             coroutines.Clear();
             destroys.Clear();
@@ -82,8 +82,7 @@ namespace UnityEngine
             foreach (var d in destroys.Where(d => d.at <= Time.time + 1e-9).ToList())
             {
                 destroys.Remove(d);
-                if (d.obj is GameObject go) Kill(go, true);
-                else if (d.obj is Component c) { c.gameObject.components.Remove(c); c.destroyed = true; }
+                if (d.obj is GameObject go) Kill(go);
             }
             Input.EndFrame();
             if (pendingScene != null) Load(pendingScene);
@@ -117,14 +116,14 @@ namespace UnityEngine
             objects.Where(o => !o.destroyed && o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
 
         // A destroyed object leaves the scene with its children.
-        static void Kill(GameObject go, bool detach)
+        static void Kill(GameObject go)
         {
             if (go.destroyed || go.asset) return;
-            foreach (Transform c in go.transform) Kill(c.gameObject, false);
+            foreach (Transform c in go.transform) Kill(c.gameObject);
             go.destroyed = go.transform.destroyed = true;
             foreach (Component c in go.components) c.destroyed = true;
             objects.Remove(go);
-            if (detach && go.transform.parent != null) go.transform.parent = null;
+            go.transform.parent = null;
         }
 
         // Awake for a new object's behaviours, once every object it brings exists.
