@@ -91,21 +91,16 @@ static class Game
     public static string Text(string path) => Named(path).GetComponent<TMP_Text>().text;
     public static int Count(string path) => Named(path).transform.childCount;
 
-    public static object Field(object o, string name)
+    static FieldInfo FieldOf(object o, string name)
     {
         for (Type t = o.GetType(); t != null; t = t.BaseType)
             if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-                return f.GetValue(o);
+                return f;
         throw new ArgumentException(name);
     }
 
-    public static void SetField(object o, string name, object value)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-            if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-            { f.SetValue(o, value); return; }
-        throw new ArgumentException(name);
-    }
+    public static object Field(object o, string name) => FieldOf(o, name).GetValue(o);
+    public static void SetField(object o, string name, object value) => FieldOf(o, name).SetValue(o, value);
 
     // Moves the mouse over the floor point (x, z), at the player's barrel height.
     public static string Aim(float x, float z)

@@ -77,7 +77,7 @@ namespace UnityEngine
             if (!playing) return;
             struck = null;
             float best = float.PositiveInfinity;
-            foreach (Collider c in Engine.All<Collider>().Where(c => c.Live && c.gameObject != gameObject))
+            foreach (Collider c in Physics.Live().Where(c => c.gameObject != gameObject))
                 if (Physics.Sweep(c, transform.position, transform.forward, 0f, false, out float t, out _) && t >= 0 && t < best)
                 { best = t; struck = c; }
             if (struck != null) Engine.Send(gameObject, "OnParticleCollision", struck.gameObject);
@@ -128,7 +128,7 @@ namespace UnityEngine.AI
         {
             Vector3 from = transform.position + Vector3.up, d = Flat(targetPosition) - transform.position;
             hit = new NavMeshHit { position = targetPosition };
-            foreach (Collider c in Engine.All<Collider>().Where(c => c.Live && !c.isTrigger && c.attachedRigidbody == null))
+            foreach (Collider c in Physics.Live().Where(c => !c.isTrigger && c.attachedRigidbody == null))
                 if (Physics.Sweep(c, from, d, 0f, true, out float t, out _) && t >= 0 && t < 1)
                 {
                     hit.position = from + d * t;

@@ -83,7 +83,7 @@ namespace UnityEngine
 
         static float C(Vector3 v, int k) => k == 0 ? v.x : k == 1 ? v.y : v.z;
         static Vector3 V(float[] a) => new Vector3(a[0], a[1], a[2]);
-        static List<Collider> Live() => Engine.All<Collider>().Where(c => c.Live).ToList();
+        internal static List<Collider> Live() => Engine.All<Collider>().Where(c => c.Live).ToList();
 
         static Vector3 Closest(Collider c, Vector3 p)
         {
@@ -147,13 +147,14 @@ namespace UnityEngine
             foreach (ParticleSystem p in Engine.All<ParticleSystem>()) p.Emit();
 
             List<Collider> live = Live().OrderBy(c => c.id).ToList();
+            bool[] moves = live.Select(c => c.attachedRigidbody != null).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             var begun = new List<(Collider, Collider)>();
             for (int i = 0; i < live.Count; i++)
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     Collider a = live[i], b = live[j];
-                    if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
+                    if (!moves[i] && !moves[j]) continue;
                     var (amin, amax) = a.Bounds;
                     var (bmin, bmax) = b.Bounds;
                     bool overlap = true;
