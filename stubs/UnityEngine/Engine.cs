@@ -22,8 +22,8 @@ namespace UnityEngine
         internal static string pendingScene;
         static double fixedLag;
 
-        // The scene's objects, active or not, in the order they were made.
-        public static IEnumerable<GameObject> Objects => objects.Where(o => !o.destroyed);
+        // The scene's objects (a destroyed one has left the list), active or not, in the order they were made.
+        public static IEnumerable<GameObject> Objects => objects;
 
         public static void Resource(string path, Object obj)
         {
@@ -51,7 +51,7 @@ namespace UnityEngine
             building = true;
             try { scenes[name](); }
             finally { building = false; }
-            foreach (GameObject o in objects.ToArray()) Made(o);
+            foreach (GameObject o in objects.Where(o => o.transform.parent == null).ToList()) Made(o);
             Broadcast("Start");
         }
 
@@ -113,7 +113,7 @@ namespace UnityEngine
 
         // The components of type T on the scene's active objects.
         internal static List<T> All<T>() =>
-            objects.Where(o => !o.destroyed && o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
+            objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
 
         // A destroyed object leaves the scene with its children.
         static void Kill(GameObject go)
