@@ -64,7 +64,7 @@ public class ShotTests
         Game.Place(Game.Body("Player"), 6, -8);
         Game.Run("key Space", "key Space");
         Assert.Equal(2, Game.Count("Player/bomb_parent"));
-        Game.Place(Game.Body("Player"), 20, -20);
+        Game.Place(Game.Body("Player"), 14, 0);
         Transform bomb = Game.Named("Player/bomb_parent").transform.GetChild(0);
         Game.Run("wait 4.5");
         Assert.Equal("danger", bomb.Find("Sphere").GetComponent<MeshRenderer>().material.name);

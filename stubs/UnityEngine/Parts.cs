@@ -62,7 +62,6 @@ namespace UnityEngine
         bool playing = true;
         Collider struck;
         public bool isPlaying => playing;
-        public void Play() => playing = true;
         public void Stop() => playing = false;
 
         public int GetCollisionEvents(GameObject other, List<ParticleCollisionEvent> events)

@@ -66,7 +66,6 @@ namespace UnityEngine
     public class Collision
     {
         public GameObject gameObject;
-        public Collider collider;
         public ContactPoint[] contacts;
     }
 
@@ -117,6 +116,32 @@ namespace UnityEngine
                 hi = Math.Min(hi, t2);
             }
             if (strict ? lo >= hi : lo > hi) return false;
+            if (radius > 0)
+            {
+                // The slabs reach past the sphere toward edges and corners: narrow [lo, hi] to where the
+                // path is truly within radius of the box (that gap is convex along the path).
+                float Gap(float s) { Vector3 p = origin + direction * s; return Vector3.Distance(Closest(c, p), p) - radius; }
+                float a = lo, b = hi;
+                for (int i = 0; i < 60; i++)
+                {
+                    float m1 = a + (b - a) / 3, m2 = b - (b - a) / 3;
+                    if (Gap(m1) < Gap(m2)) b = m2; else a = m1;
+                }
+                float mid = (a + b) / 2;
+                if (strict ? Gap(mid) >= 0 : Gap(mid) > 0) return false;
+                float Edge(float outside, float inside)
+                {
+                    if (Gap(outside) <= 0) return outside;
+                    for (int i = 0; i < 40; i++)
+                    {
+                        float m = (outside + inside) / 2;
+                        if (Gap(m) > 0) outside = m; else inside = m;
+                    }
+                    return inside;
+                }
+                lo = Edge(lo, mid);
+                hi = Edge(hi, mid);
+            }
             if (hi < 0) return false;
             t = lo;
             var n = new float[3];
@@ -190,7 +215,7 @@ namespace UnityEngine
                 }
                 var n = new float[3];
                 n[axis] = C(amin, axis) + C(amax, axis) >= C(bmin, axis) + C(bmax, axis) ? 1 : -1;
-                arg = new Collision { gameObject = other.gameObject, collider = other, contacts = new[] { new ContactPoint { normal = V(n) } } };
+                arg = new Collision { gameObject = other.gameObject, contacts = new[] { new ContactPoint { normal = V(n) } } };
                 message = "OnCollisionEnter";
             }
             Engine.Send(self.gameObject, message, arg);
