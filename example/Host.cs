@@ -14,7 +14,11 @@ public static class Host
     {
         Start();
         string line;
-        while (!Engine.quit && (line = Console.ReadLine()) != null) Run(line);
+        while (!Engine.quit && (line = Console.ReadLine()) != null)
+        {
+            try { Run(line); }
+            catch (Exception e) { Console.WriteLine($"can't run \"{line}\": {e.Message}"); }
+        }
     }
 
     public static void Start()
@@ -72,7 +76,7 @@ public static class Host
             args = new[] { t == typeof(int) ? int.Parse(arg) : t == typeof(float) ? float.Parse(arg, CultureInfo.InvariantCulture) : (object)Named(arg) };
         }
         try { found.Value.m.Invoke(found.Value.c, BindingFlags.DoNotWrapExceptions, null, args, null); }
-        catch (Exception e) { Console.Error.WriteLine(e); }
+        catch (Exception e) { Engine.Fail(e); }
         Engine.Frame();
     }
 
@@ -84,7 +88,8 @@ public static class Host
         {
             string line = Path(o.transform) + " " + o.transform.position;
             if (o.GetComponent<TMP_Text>() is TMP_Text t) line += " \"" + t.text.Replace("\n", "\\n") + "\"";
-            if (o.GetComponent<Button>() is Button b && !b.interactable || o.GetComponent<ParticleSystem>() is ParticleSystem p && !p.isPlaying)
+            if (o.GetComponent<TMP_Text>() is TMP_Text s && !s.enabled || o.GetComponent<Button>() is Button b && !b.interactable
+                || o.GetComponent<ParticleSystem>() is ParticleSystem p && !p.isPlaying)
                 line += " off";
             Console.WriteLine(line);
         }

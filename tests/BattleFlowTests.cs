@@ -1,3 +1,4 @@
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -6,7 +7,8 @@ using Xunit;
 public class BattleFlowTests
 {
     static BattleManager Manager => GameObject.Find("BattleManager").GetComponent<BattleManager>();
-    static bool Shown(string path) => Game.Named(path).GetComponent<TMP_Text>().enabled;
+    // Whether the example's show lists that text without `off`.
+    static bool Shown(string path) => !Game.Run("show").Split('\n').Single(l => l.StartsWith(path + " ")).EndsWith(" off");
 
     [Fact]
     public void IntroBlinksThePointerThenStartsTheBattle()

@@ -42,6 +42,7 @@ namespace UnityEngine
 
         public static void Load(string name)
         {
+            Action build = scenes[name];
             pendingScene = null;
             foreach (GameObject o in objects.ToArray()) Kill(o);
             objects.Clear();
@@ -49,7 +50,7 @@ namespace UnityEngine
             destroys.Clear();
             Physics.touching.Clear();
             building = true;
-            try { scenes[name](); }
+            try { build(); }
             finally { building = false; }
             foreach (GameObject o in objects.Where(o => o.transform.parent == null).ToList()) Made(o);
             Broadcast("Start");
@@ -93,7 +94,7 @@ namespace UnityEngine
             for (int i = 0; i < Math.Round(seconds / Step) && !quit; i++) Frame();
         }
 
-        internal static void Fail(Exception e)
+        public static void Fail(Exception e)
         {
             errors.Add(e);
             Console.Error.WriteLine(e);
