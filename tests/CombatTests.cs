@@ -23,7 +23,7 @@ public class CombatTests
     {
         Game.Battle("Stage03");
         var missile = (GameObject)Game.Field(Game.Body("Enemies/Enemy").GetComponent<AlternativeEnemy>(), "second_shot");
-        Object.Instantiate(missile, new Vector3(-15, 2, 5), Quaternion.Euler(0, 180, 0));
+        Object.Instantiate(missile, new Vector3(-5, 2, 5), Quaternion.Euler(0, 180, 0));
         Game.Run("wait 3");
         Assert.Equal("DEFEAT", EndText);
     }

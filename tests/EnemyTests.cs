@@ -43,17 +43,25 @@ public class EnemyTests
         Assert.True(enemy.CheckRay(origin, new Vector3(0, 0, -1), 0, "Player"));
     }
 
-    [Fact]
-    public void AfterASightingTheTurretSweepsAroundThatLine()
+    // The fixed turret, the moving enemy and the boss, with the player beyond their chase range: each
+    // search after a sighting starts on the barrel's line, so the barrel never jumps off it.
+    [Theory]
+    [InlineData("Stage01")]
+    [InlineData("Stage02")]
+    [InlineData("Stage04")]
+    public void AfterASightingTheTurretSweepsAroundThatLine(string stage)
     {
-        var enemy = Battle("Stage01").GetComponent<Enemy>();
-        Game.Place(Game.Body("Player"), 20, -15);
+        var enemy = Battle(stage).GetComponent<Enemy>();
+        if (enemy is MoveEnemy) Enemy.GetComponent<NavMeshAgent>().speed = 0;
+        Game.Place(Enemy, 24, 19);
+        Game.Place(Game.Body("Player"), 24, -19);
         Until(() => (bool)Game.Field(enemy, "capturing"), 10);
-        Vector3 line = Barrel.forward;
+        float step = 1.25f * Math.Abs((float)Game.Field(enemy, "barrel_rotate_speed")); // a sweep step is 1.2 times it
         for (int i = 0; i < 75; i++)
         {
+            Vector3 before = Barrel.forward;
             Game.Run("wait 0.02");
-            Assert.InRange(Vector3.Angle(Barrel.forward, line), 0f, 47f);
+            Assert.InRange(Vector3.Angle(Barrel.forward, before), 0f, step);
         }
     }
 

@@ -14,8 +14,15 @@ static class Game
     static bool registered;
     static StringWriter output;
 
-    // A fresh run: GameManager as at start-up, no input held, a seeded Random, then the scene.
+    // A fresh run of the scene.
     public static string Start(string scene, int best = 0)
+    {
+        Reset(best);
+        return Run("load " + scene);
+    }
+
+    // GameManager as at start-up, no input held, a seeded Random.
+    public static void Reset(int best = 0)
     {
         if (!registered) { Scenes.Register(); registered = true; }
         GameManager.stage = 1;
@@ -32,7 +39,6 @@ static class Game
         Engine.errors.Clear();
         Input.Reset();
         UnityEngine.Random.InitState(1);
-        return Run("load " + scene);
     }
 
     // A battle that runs, its intro over; quiet leaves the enemy and the cannon out of it.

@@ -5,7 +5,6 @@ public class GameManagerTests
     [Fact]
     public void CapacitiesFollowTheEquipment()
     {
-        Game.Start("Title");
         var shots = new[] { (GameManager.equip_shot.Shell, 5), (GameManager.equip_shot.Rocket, 3),
                             (GameManager.equip_shot.ReflectionRocket, 2), (GameManager.equip_shot.p_Missile, 2) };
         foreach (var (shot, capacity) in shots)

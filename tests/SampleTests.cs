@@ -16,7 +16,7 @@ public class SampleTests
     [Fact]
     public void ValidatorsKeepDigitsAndFormatAPhoneNumber()
     {
-        Game.Start("Samples");
+        Game.Reset();
         Assert.Equal("123", Game.Run("type digit 1a2b3").Trim());
         Assert.Equal("(555) 123-4567", Game.Run("type phone 5551234567").Trim());
     }
@@ -24,7 +24,6 @@ public class SampleTests
     [Fact]
     public void SprinklerPutsOutTheFire()
     {
-        Game.Start("Title");
         Game.Start("Samples");
         Assert.True(Game.Named("Fire").GetComponent<ParticleSystem>().isPlaying);
         Assert.Contains("Fire (0.0, 0.0, 5.0) off", Game.Run("wait 0.1", "show"));
@@ -34,7 +33,6 @@ public class SampleTests
     [Fact]
     public void DecalGoesAfterItsLifeTime()
     {
-        Game.Start("Title");
         Game.Start("Samples");
         Game.Run("wait 4.9");
         Assert.NotNull(GameObject.Find("Decal"));

@@ -17,8 +17,10 @@ public class TitleTests
     [InlineData(14, "ALL STAGE CLEAR!", true)]
     public void TitleOpens(int best, string record, bool notice)
     {
+        Game.Reset(best);
         GameManager.stage = 5;
-        Game.Start("Title", best);
+        GameManager.life = 1;
+        Game.Run("load Title");
         Assert.Equal(1, GameManager.stage);
         Assert.Equal(3, GameManager.life);
         Assert.Equal(0f, Time.timeScale);
