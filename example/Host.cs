@@ -87,8 +87,9 @@ public static class Host
         foreach (GameObject o in Engine.Objects.Where(o => o.activeInHierarchy).ToList())
         {
             string line = Path(o.transform) + " " + o.transform.position;
-            if (o.GetComponent<TMP_Text>() is TMP_Text t) line += " \"" + t.text.Replace("\n", "\\n") + "\"";
-            if (o.GetComponent<TMP_Text>() is TMP_Text s && !s.enabled || o.GetComponent<Button>() is Button b && !b.interactable
+            TMP_Text t = o.GetComponent<TMP_Text>();
+            if (t != null) line += " \"" + t.text.Replace("\n", "\\n") + "\"";
+            if (t != null && !t.enabled || o.GetComponent<Button>() is Button b && !b.interactable
                 || o.GetComponent<ParticleSystem>() is ParticleSystem p && !p.isPlaying)
                 line += " off";
             Console.WriteLine(line);
