@@ -116,11 +116,12 @@ namespace UnityEngine
                 hi = Math.Min(hi, t2);
             }
             if (strict ? lo >= hi : lo > hi) return false;
-            if (radius > 0)
+            // The slabs reach past the sphere toward edges and corners: unless both ends of [lo, hi] are
+            // already within radius of the box, narrow it to where the path truly is (that gap is convex
+            // along the path, so it is within radius on one range).
+            float Gap(float s) { Vector3 p = origin + direction * s; return Vector3.Distance(Closest(c, p), p) - radius; }
+            if (radius > 0 && (Gap(lo) > 0 || Gap(hi) > 0))
             {
-                // The slabs reach past the sphere toward edges and corners: narrow [lo, hi] to where the
-                // path is truly within radius of the box (that gap is convex along the path).
-                float Gap(float s) { Vector3 p = origin + direction * s; return Vector3.Distance(Closest(c, p), p) - radius; }
                 float a = lo, b = hi;
                 for (int i = 0; i < 60; i++)
                 {
