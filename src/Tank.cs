@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -79,14 +80,15 @@ public abstract class Tank : MonoBehaviour
         GameObject effect = Instantiate((GameObject)Resources.Load("Prefabs/Particles/BigExplosion"), transform.position + new Vector3(0, 2f, 0), Quaternion.identity);
         Destroy(effect.gameObject, 2.0f);
         // 発射弾の子オブジェクトを切り離す
-        foreach (Transform child in shot_parent.transform){
+        foreach (Transform child in shot_parent.transform.Cast<Transform>().ToArray()){
             // Detaching lets shots still in flight outlive the parent destroyed below, since
-            // destroying it would take its children with it.
+            // destroying it would take its children with it. The loop walks a copy: detaching
+            // from the transform being walked would skip the next child.
             child.transform.parent = null;
         }
         // 爆弾の子オブジェクトを切り離す
         if (bomb_capacity > 0) {
-            foreach (Transform child in bomb_parent.transform)
+            foreach (Transform child in bomb_parent.transform.Cast<Transform>().ToArray())
             {
                 child.transform.parent = null;
             }

@@ -78,6 +78,24 @@ public class ShotTests
     }
 
     [Fact]
+    public void ABurstingTankLeavesItsShotsAndBombsBehind()
+    {
+        Game.Battle();
+        GameObject enemy = Game.Target(0, 15);
+        enemy.SetActive(true);
+        var left = new[] { "Prefabs/Shell", "Prefabs/Shell", "Prefabs/Bomb", "Prefabs/Bomb" }.Select((path, i) =>
+        {
+            var o = Object.Instantiate((GameObject)Resources.Load(path), new Vector3(-15, 2, 5 * i - 10), Quaternion.identity);
+            o.transform.parent = Game.Named(i < 2 ? "Enemies/Enemy/shot_parent" : "Enemies/Enemy/bomb_parent").transform;
+            return o;
+        }).ToList();
+        Game.SetField(enemy.GetComponent<Tank>(), "bomb_capacity", 2);
+        enemy.GetComponent<Tank>().Burst();
+        Game.Run("wait 0.02");
+        Assert.All(left, o => Assert.True(o && o.transform.parent == null));
+    }
+
+    [Fact]
     public void ShotSetsABombOffAndBothVanishWhenTheBattleStops()
     {
         Game.Battle();

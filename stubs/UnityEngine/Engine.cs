@@ -120,7 +120,7 @@ namespace UnityEngine
         static void Kill(GameObject go)
         {
             if (go.destroyed || go.asset) return;
-            foreach (Transform c in go.transform) Kill(c.gameObject);
+            foreach (Transform c in go.transform.children.ToArray()) Kill(c.gameObject);
             go.destroyed = go.transform.destroyed = true;
             foreach (Component c in go.components) c.destroyed = true;
             objects.Remove(go);
