@@ -80,6 +80,11 @@ public class Bomb : MonoBehaviour
 
     public void Burst()
     {
+        // A bomb bursts once. Its collider is turned off at the first burst, so a bomb it sets off
+        // does not find it in its own sweep, and a later call (from an earlier bomb's hit list, or
+        // its own countdown in the same step) finds it spent.
+        if (!GetComponent<BoxCollider>().enabled) { return; }
+        GetComponent<BoxCollider>().enabled = false;
         bm.PlaySE(4);
         // The sweep has a radius of 8 and points upward, so it acts as an overlap test around the
         // bomb and reaches every tagged object whose collider is within that sphere.
@@ -94,9 +99,6 @@ public class Bomb : MonoBehaviour
             }
             else if (target.collider.gameObject.tag == "Bomb" && target.collider.gameObject != gameObject)
             {
-                // The collider is turned off before chaining, so the bomb being set off does not
-                // find this one in its own sweep and call Burst on it again.
-                GetComponent<BoxCollider>().enabled = false;
                 target.collider.gameObject.GetComponent<Bomb>().Burst();
             }
             else if (target.collider.gameObject.tag == "Player")

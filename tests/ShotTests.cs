@@ -78,6 +78,16 @@ public class ShotTests
     }
 
     [Fact]
+    public void BombsInAChainBurstOnceEach()
+    {
+        Game.Battle();
+        foreach (float x in new[] { 0f, 4f, 8f })
+            Object.Instantiate((GameObject)Resources.Load("Prefabs/Bomb"), new Vector3(x, 0, -15), Quaternion.identity);
+        string said = Game.Run("wait 9.1");
+        Assert.Equal(3, said.Split('\n').Count(l => l == "sound explosion"));
+    }
+
+    [Fact]
     public void ABurstingTankLeavesItsShotsAndBombsBehind()
     {
         Game.Battle();
