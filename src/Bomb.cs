@@ -36,6 +36,7 @@ public class Bomb : MonoBehaviour
         if (!bm.ongoing)
         {
             Destroy(gameObject);
+            return;
         }
         //一定時間で爆発するカウントダウン
         countdown -= Time.deltaTime;

@@ -19,8 +19,9 @@ public class Missile : Shot
 
     void FixedUpdate()
     {
-        // Destroy only takes effect at the end of the frame, so the rest of this tick still runs.
-        if(!bm.ongoing) Destroy(this.gameObject);
+        // Destroy only takes effect at the end of the frame, so the tick ends here: once the battle
+        // is decided, the missile neither turns, bursts nor moves.
+        if(!bm.ongoing) { Destroy(this.gameObject); return; }
         // プレイヤーとの距離を調べる
         distance = Vector3.Distance(player.transform.position, this.transform.position);
         // 調べた距離が探知距離以内だったら

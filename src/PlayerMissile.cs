@@ -16,7 +16,7 @@ public class PlayerMissile : Missile
 
     void FixedUpdate()
     {
-        if(!bm.ongoing) Destroy(this.gameObject);
+        if(!bm.ongoing) { Destroy(this.gameObject); return; }
         // 近い敵を探す
         SearchNearestEnemy();
         // 敵との距離が探知距離以内だったら

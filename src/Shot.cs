@@ -18,7 +18,7 @@ public class Shot : MonoBehaviour
 
     void FixedUpdate()
     {
-        if(!bm.ongoing) Destroy(this.gameObject);
+        if(!bm.ongoing) { Destroy(this.gameObject); return; }
         // 前進
         this.transform.Translate(0, 0, 0.3f * speed);
     }

@@ -105,6 +105,27 @@ public class ShotTests
         Assert.All(left, o => Assert.True(o && o.transform.parent == null));
     }
 
+    // The enemy's last step ends the battle; in the next, a bomb's countdown runs out, an enemy missile
+    // comes within 6 of the player, a shell reaches it and the player's missile has no enemy left.
+    [Fact]
+    public void NothingBurstsOnceTheBattleIsDecided()
+    {
+        Game.Battle("Stage03");
+        var missile = (GameObject)Game.Field(Game.Body("Enemies/Enemy").GetComponent<AlternativeEnemy>(), "second_shot");
+        Game.Run("key Space");
+        Game.SetField(Game.Named("Player/bomb_parent").transform.GetChild(0).GetComponent<Bomb>(), "countdown", 0.03f);
+        Object.Destroy(Game.Named("Enemies/Enemy"));
+        Object.Instantiate(missile, new Vector3(-20, 2, -9.2f), Quaternion.Euler(0, 180, 0));
+        Object.Instantiate((GameObject)Resources.Load("Prefabs/Shell"), new Vector3(-17.3f, 2, -15), Quaternion.Euler(0, -90, 0));
+        Object.Instantiate((GameObject)Resources.Load("Prefabs/p_Missile"), new Vector3(0, 2, -20), Quaternion.identity);
+        string said = Game.Run("wait 0.1");
+        Assert.Equal("STAGE\n CLEAR!", Game.Text("Canvas/EndPanel/EndText"));
+        Assert.DoesNotContain("sound explosion", said);
+        Assert.DoesNotContain("sound shot", said);
+        Assert.True(Manager.alivePlayer);
+        Assert.True(Game.Body("Player").activeSelf);
+    }
+
     [Fact]
     public void ShotSetsABombOffAndBothVanishWhenTheBattleStops()
     {
