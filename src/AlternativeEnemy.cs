@@ -103,7 +103,7 @@ public class AlternativeEnemy : MoveEnemy
         // of direction and ends facing it.
         for (int i = 0; i < 100; i++)
         {
-            if (i < 25 || i > 75)
+            if (i < 25 || i >= 75)
             {
                 barrel.transform.Rotate(0.0f, barrel_rotate_speed * 1.2f, 0.0f);
             }

@@ -121,7 +121,7 @@ public class Enemy : Tank
         // 最初と最後は一方向に、中間は逆方向に砲台を回転させる
         for(int i = 0; i < 100; i++)
         {
-            if(i < 25 || i > 75)
+            if(i < 25 || i >= 75)
             {
                 barrel.transform.Rotate(0f, barrel_rotate_speed * 1.2f, 0f);
             }
