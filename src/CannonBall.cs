@@ -41,8 +41,7 @@ public class CannonBall : MonoBehaviour
             }
             else if (target.collider.gameObject.tag == "Bomb")
             {
-                // This calls Burst on any bomb in range; the bomb does not turn off its own
-                // collider on this path.
+                // This calls Burst on any bomb in range; one that has already burst ignores it.
                 target.collider.gameObject.GetComponent<Bomb>().Burst();
             }
             else if (target.collider.gameObject.tag == "Player")
