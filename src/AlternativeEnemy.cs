@@ -32,7 +32,7 @@ public class AlternativeEnemy : MoveEnemy
         tracking_mark.enabled = false;
         // 各座標
         player = GameObject.Find("Player").transform.Find("body");
-        p_barrel = player.transform.Find("barrel");
+        p_barrel = player.Find("barrel");
         if (firstDestination != Vector2.zero)
         {
             SetReachableDestination(new Vector3(firstDestination.x, 0.0f, firstDestination.y));
@@ -264,7 +264,7 @@ public class AlternativeEnemy : MoveEnemy
             // Parenting makes the bullet count toward shot_parent's childCount capacity limit.
             ss.transform.parent = shot_parent.transform;
             GameObject ms = Instantiate(muzzleFlash, muzzle_pos, Quaternion.identity);
-            Destroy(ms.gameObject, 2.0f);
+            Destroy(ms, 2.0f);
             shot_interval = shot_intervalTime;
         }
     }

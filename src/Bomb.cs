@@ -117,7 +117,7 @@ public class Bomb : MonoBehaviour
         }
 
         // The explosion effect is raised 2 units and removed after 2 seconds.
-        Destroy(Instantiate(explosion, transform.position + new Vector3(0f, 2f ,0f), Quaternion.identity).gameObject, 2f);
+        Destroy(Instantiate(explosion, transform.position + new Vector3(0f, 2f ,0f), Quaternion.identity), 2f);
         Destroy(gameObject);
     }
 

@@ -15,8 +15,8 @@ public class CameraManager : MonoBehaviour
 
     private void Awake()
     {
-        player = GameObject.Find("Player").gameObject;
-        p_barrel = player.transform.Find("body").transform.Find("barrel").gameObject;
+        player = GameObject.Find("Player");
+        p_barrel = player.transform.Find("body").Find("barrel").gameObject;
 
         bm = GameObject.Find("BattleManager").GetComponent<BattleManager>();
     }

@@ -139,7 +139,7 @@ public class Cannon : MonoBehaviour
 
         Vector3 muzzle_pos = barrel.transform.position + barrel.transform.forward * 4f;
         GameObject shot = Instantiate(cannonBall, muzzle_pos, Quaternion.identity);
-        Destroy(Instantiate(bombar_explosion, muzzle_pos, Quaternion.identity).gameObject, 2.0f);
+        Destroy(Instantiate(bombar_explosion, muzzle_pos, Quaternion.identity), 2.0f);
 
         Rigidbody rb = shot.GetComponent<Rigidbody>();
         //初速度v0で前方向に撃ち出す
@@ -168,7 +168,7 @@ public class Cannon : MonoBehaviour
         if(!destroyed)
         {
             bm.PlaySE(3);
-            Destroy(Instantiate(burst_explosion, transform.position + new Vector3(0f, 2f, 0f), Quaternion.identity).gameObject, 2.0f);
+            Destroy(Instantiate(burst_explosion, transform.position + new Vector3(0f, 2f, 0f), Quaternion.identity), 2.0f);
             Instantiate(burst_smoke, transform.position + new Vector3(0f, 2f, 0f) + transform.forward, Quaternion.identity);
             destroyed = true;
             StartCoroutine(HideRange());

@@ -54,7 +54,7 @@ public class CannonBall : MonoBehaviour
             }
         }
 
-        Destroy(Instantiate(explosion, transform.position + new Vector3(0f, 2f, 0f), Quaternion.identity).gameObject, 2f);
+        Destroy(Instantiate(explosion, transform.position + new Vector3(0f, 2f, 0f), Quaternion.identity), 2f);
         Destroy(gameObject);
     }
 }

@@ -250,7 +250,7 @@ public class Enemy : Tank
             //そこに弾を発射して、纏められるように親オブジェクトを弾の親オブジェクトに設定する
             bm.PlaySE(5);
             Instantiate(shot, muzzle_pos, barrel.transform.rotation).transform.parent = shot_parent.transform;
-            Destroy(Instantiate(muzzleFlash, muzzle_pos, Quaternion.identity).gameObject, 2f);
+            Destroy(Instantiate(muzzleFlash, muzzle_pos, Quaternion.identity), 2f);
 
             shot_interval = shot_intervalTime;
         }

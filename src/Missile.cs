@@ -67,7 +67,7 @@ public class Missile : Shot
         }
         // 爆発
         GameObject particle = Instantiate(explosion, this.transform.position + new Vector3(0, 2.0f ,0), Quaternion.identity);
-        Destroy(particle.gameObject, 2.0f);
+        Destroy(particle, 2.0f);
         //弾を破棄
         Destroy(this.gameObject);
     }

@@ -137,9 +137,9 @@ public class Player : Tank
     {
         bm.PlaySE(2);
         GameObject particle = Instantiate((GameObject)Resources.Load("Prefabs/Particles/BigExplosion"), transform.position + new Vector3(0, 2.0f ,0), Quaternion.identity);
-        Destroy(particle.gameObject, 2.0f);
+        Destroy(particle, 2.0f);
         // 一人称視点時、カメラを分離してから削除
-        if(GameManager.firstPersonMode) Camera.main.gameObject.transform.parent = null;
+        if(GameManager.firstPersonMode) Camera.main.transform.parent = null;
         gameObject.SetActive(false);
         GameObject.Find("BattleManager").GetComponent<BattleManager>().alivePlayer = false;
     }

@@ -28,7 +28,7 @@ public class Shot : MonoBehaviour
     {
         bm.PlaySE(5);
         GameObject particle = Instantiate(explosion, this.transform.position, Quaternion.identity);
-        Destroy(particle.gameObject, 1.0f);
+        Destroy(particle, 1.0f);
         Destroy(this.gameObject);   // 自分を破壊
     }
 

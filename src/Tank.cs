@@ -59,7 +59,7 @@ public abstract class Tank : MonoBehaviour
 
         // マズルフラッシュ
         GameObject muzzleflashObj = Instantiate(muzzleFlash, muzzle_pos, Quaternion.identity);
-        Destroy(muzzleflashObj.gameObject, 2.0f);
+        Destroy(muzzleflashObj, 2.0f);
     }
 
     // 爆弾戦車に使う
@@ -78,19 +78,19 @@ public abstract class Tank : MonoBehaviour
         bm.PlaySE(3);
         // 爆破エフェクト
         GameObject effect = Instantiate((GameObject)Resources.Load("Prefabs/Particles/BigExplosion"), transform.position + new Vector3(0, 2f, 0), Quaternion.identity);
-        Destroy(effect.gameObject, 2.0f);
+        Destroy(effect, 2.0f);
         // 発射弾の子オブジェクトを切り離す
         foreach (Transform child in shot_parent.transform.Cast<Transform>().ToArray()){
             // Detaching lets shots still in flight outlive the parent destroyed below, since
             // destroying it would take its children with it. The loop walks a copy: detaching
             // from the transform being walked would skip the next child.
-            child.transform.parent = null;
+            child.parent = null;
         }
         // 爆弾の子オブジェクトを切り離す
         if (bomb_capacity > 0) {
             foreach (Transform child in bomb_parent.transform.Cast<Transform>().ToArray())
             {
-                child.transform.parent = null;
+                child.parent = null;
             }
         }
         // 親オブジェクトを消す
