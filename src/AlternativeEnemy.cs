@@ -17,9 +17,9 @@ public class AlternativeEnemy : MoveEnemy
         nma.speed = speed;
         barrel = transform.Find("barrel").gameObject;
         caterpillar = transform.Find("caterpillar").gameObject;
-        Transform plr = transform.parent;
-        shot_parent = plr.Find("shot_parent").gameObject;
-        bomb_parent = plr.Find("bomb_parent").gameObject;
+        Transform parent = transform.parent;
+        shot_parent = parent.Find("shot_parent").gameObject;
+        bomb_parent = parent.Find("bomb_parent").gameObject;
         // 弾丸
         reflection = shot.GetComponent<Shot>().reflectionCount;
         bm = GameObject.Find("BattleManager").GetComponent<BattleManager>();
@@ -250,21 +250,21 @@ public class AlternativeEnemy : MoveEnemy
         if (shot_parent.transform.childCount < shot_capacity && !CheckInsideCollider(muzzle_pos) && shot_interval <= 0.0f)
         {
             bm.PlaySE(5);
-            GameObject ss;
+            GameObject shotObj;
             // Random.value lies in [0, 1], so rate 1 always gives the first bullet and a negative
             // rate always the second.
             if (Random.value <= rate)
             {
-                ss = Instantiate(shot, muzzle_pos, barrel.transform.rotation);
+                shotObj = Instantiate(shot, muzzle_pos, barrel.transform.rotation);
             }
             else
             {
-                ss = Instantiate(second_shot, muzzle_pos, barrel.transform.rotation);
+                shotObj = Instantiate(second_shot, muzzle_pos, barrel.transform.rotation);
             }
             // Parenting makes the bullet count toward shot_parent's childCount capacity limit.
-            ss.transform.parent = shot_parent.transform;
-            GameObject ms = Instantiate(muzzleFlash, muzzle_pos, Quaternion.identity);
-            Destroy(ms, 2.0f);
+            shotObj.transform.parent = shot_parent.transform;
+            GameObject muzzleflashObj = Instantiate(muzzleFlash, muzzle_pos, Quaternion.identity);
+            Destroy(muzzleflashObj, 2.0f);
             shot_interval = shot_intervalTime;
         }
     }

@@ -63,9 +63,9 @@ public class MoveEnemy : Enemy
         nma.speed = speed;
         barrel = transform.Find("barrel").gameObject;
         caterpillar = transform.Find("caterpillar").gameObject;
-        Transform mine = transform.parent;
-        shot_parent = mine.Find("shot_parent").gameObject;
-        bomb_parent = mine.Find("bomb_parent").gameObject;
+        Transform parent = transform.parent;
+        shot_parent = parent.Find("shot_parent").gameObject;
+        bomb_parent = parent.Find("bomb_parent").gameObject;
         reflection = shot.GetComponent<Shot>().reflectionCount;
         bm = GameObject.Find("BattleManager").GetComponent<BattleManager>();
         shot_interval = shot_intervalTime;

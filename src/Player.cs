@@ -12,7 +12,7 @@ public class Player : Tank
     private float distance;
     private Vector3 move_direction;
     private float down_mousePos;
-    private float crrent_mousePos;
+    private float current_mousePos;
 
     void Start()
     {
@@ -36,21 +36,21 @@ public class Player : Tank
             if(Input.GetMouseButtonDown(0))
             {
                 down_mousePos = Input.mousePosition.x;
-                crrent_mousePos = Input.mousePosition.x;
+                current_mousePos = Input.mousePosition.x;
             }
             // マウスを離した瞬間
             if(Input.GetMouseButtonUp(0))
             {
-                crrent_mousePos = Input.mousePosition.x;
+                current_mousePos = Input.mousePosition.x;
                 // 押してから離すまでのマウス移動量が少なければ射撃する
-                if(Mathf.Abs(crrent_mousePos - down_mousePos) < 0.5f && bm.ongoing) Shoot();
+                if(Mathf.Abs(current_mousePos - down_mousePos) < 0.5f && bm.ongoing) Shoot();
             }
             // クリック中は動かす
             if(Input.GetMouseButton(0))
             {
                 // マウスの移動量に応じて回転角度を決める
-                barrel.transform.Rotate(0, (Input.mousePosition.x - crrent_mousePos)*0.08f, 0);
-                crrent_mousePos = Input.mousePosition.x;
+                barrel.transform.Rotate(0, (Input.mousePosition.x - current_mousePos)*0.08f, 0);
+                current_mousePos = Input.mousePosition.x;
             }
         }
         // 三人称視点
@@ -99,9 +99,9 @@ public class Player : Tank
         rb = GetComponent<Rigidbody>();
         barrel = transform.Find("barrel").gameObject;
         caterpillar = transform.Find("caterpillar").gameObject;
-        Transform mine = transform.parent;
-        shot_parent = mine.Find("shot_parent").gameObject;
-        bomb_parent = mine.Find("bomb_parent").gameObject;
+        Transform parent = transform.parent;
+        shot_parent = parent.Find("shot_parent").gameObject;
+        bomb_parent = parent.Find("bomb_parent").gameObject;
         // リソースから選択した弾と爆弾を取得
         string s = GameManager.equipedShot.ToString();
         shot = (GameObject)Resources.Load("Prefabs/" + s);

@@ -38,9 +38,9 @@ public abstract class Tank : MonoBehaviour
         rb = GetComponent<Rigidbody>();
         barrel = transform.Find("barrel").gameObject;
         caterpillar = transform.Find("caterpillar").gameObject;
-        Transform parents = transform.parent;
-        shot_parent = parents.Find("shot_parent").gameObject;
-        bomb_parent = parents.Find("bomb_parent").gameObject;
+        Transform parent = transform.parent;
+        shot_parent = parent.Find("shot_parent").gameObject;
+        bomb_parent = parent.Find("bomb_parent").gameObject;
         reflection = shot.GetComponent<Shot>().reflectionCount;
         bm = GameObject.Find("BattleManager").GetComponent<BattleManager>();
     }
