@@ -185,15 +185,15 @@ public class EquipManager : MonoBehaviour
     {
         tm.PlaySE(0);
         // The int from the button must be a declared enum value such as 0, 6, 11 or 13, not a row
-        // index; Enum.ToObject accepts undeclared numbers without failing.
-        GameManager.equipedShot = (GameManager.equip_shot)System.Enum.ToObject(typeof(GameManager.equip_shot), shot);
+        // index; the cast accepts undeclared numbers without failing.
+        GameManager.equipedShot = (GameManager.equip_shot)shot;
         UpdateButtonStatus();
     }
 
     public void ChangeEquipedBomb(int bomb)
     {
         tm.PlaySE(0);
-        GameManager.equipedBomb = (GameManager.equip_bomb)System.Enum.ToObject(typeof(GameManager.equip_bomb), bomb);
+        GameManager.equipedBomb = (GameManager.equip_bomb)bomb;
         UpdateButtonStatus();
     }
 }
