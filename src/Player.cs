@@ -28,7 +28,7 @@ public class Player : Tank
         moveHorizontal = Input.GetAxis("Horizontal");
         moveVertical = Input.GetAxis("Vertical");
         // 砲口位置計算
-        muzzle_pos = barrel.transform.position + new Vector3(0, 1, 0) * 2.0f + barrel.transform.forward * 4f;
+        muzzle_pos = barrel.transform.position + Vector3.up * 2.0f + barrel.transform.forward * 4f;
         // 一人称視点
         if(GameManager.firstPersonMode)
         {
@@ -128,7 +128,7 @@ public class Player : Tank
             {
                 lookatPoint -= direction;
             }
-            caterpillar.transform.LookAt(lookatPoint, new Vector3(0, 1, 0));
+            caterpillar.transform.LookAt(lookatPoint, Vector3.up);
         }
     }
 
