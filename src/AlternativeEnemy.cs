@@ -95,12 +95,12 @@ public class AlternativeEnemy : MoveEnemy
         }
         searchTime = 0.0f;
     }
-    public override IEnumerator DirectionalSearch(Vector3 direction)
+    public override IEnumerator DirectionalSearch(Vector3 target)
     {
         searchTime = 1.0f;
-        LookDirection(barrel, direction);
+        LookDirection(barrel, target);
         // 100 steps: 25 one way, 50 back and 25 forward again, so the barrel swings to both sides
-        // of direction and ends facing it.
+        // of the target and ends facing it.
         for (int i = 0; i < 100; i++)
         {
             if (i < 25 || i >= 75)

@@ -110,13 +110,13 @@ public class Enemy : Tank
         searchTime = 0f;
     }
 
-    public virtual IEnumerator DirectionalSearch(Vector3 direction)
+    public virtual IEnumerator DirectionalSearch(Vector3 target)
     {   // はじめに対象を捉えた方向を見て、その周囲を探索する
         //対象を捉えた瞬間は索敵時間を長めに取る
         searchTime = 1.0f;
 
         // 目標の方向に砲台を向ける
-        LookDirection(barrel, direction);
+        LookDirection(barrel, target);
 
         // 最初と最後は一方向に、中間は逆方向に砲台を回転させる
         for(int i = 0; i < 100; i++)

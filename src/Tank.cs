@@ -115,11 +115,11 @@ public abstract class Tank : MonoBehaviour
         return false;
     }
 
-    public void LookDirection(GameObject obj, Vector3 direction) 
+    public void LookDirection(GameObject obj, Vector3 target) 
     {
         // Flattening the target to the object's own height turns it around the vertical axis only,
         // with no tilt.
-        direction.y = obj.transform.position.y; //注視方向のy軸を自身の位置と同じに
-        obj.transform.LookAt(direction);    //引数の方向に前方ベクトル（Ｚ軸）を向ける
+        target.y = obj.transform.position.y; //注視方向のy軸を自身の位置と同じに
+        obj.transform.LookAt(target);    //引数の方向に前方ベクトル（Ｚ軸）を向ける
     }
 }
