@@ -199,9 +199,8 @@ public class AlternativeEnemy : MoveEnemy
     {
         intercepting = true;
         // 迎撃対象探索
-        Vector3 position = transform.position;
         // The search radius grows with search_level: level 2 covers 7 units.
-        RaycastHit[] threatAll = Physics.SphereCastAll(position, search_level * 3.5f, Vector3.up);
+        RaycastHit[] threatAll = Physics.SphereCastAll(transform.position, search_level * 3.5f, Vector3.up);
         foreach (RaycastHit th in threatAll)
         {
             if (th.collider.gameObject.CompareTag("Shot"))

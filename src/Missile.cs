@@ -41,13 +41,11 @@ public class Missile : Shot
     {
         bm.PlaySE(5);
         // 周りの物を爆破
-        RaycastHit[] hits;
         // Sweeps a sphere of radius 4 upward from the missile. Each hit is then handled by its
         // tag.
-        hits = Physics.SphereCastAll(transform.position, 4.0f, Vector3.up);
+        RaycastHit[] hits = Physics.SphereCastAll(transform.position, 4.0f, Vector3.up);
         foreach(RaycastHit hit in hits){
-            string tagName = hit.collider.gameObject.tag;
-            switch (tagName){
+            switch (hit.collider.gameObject.tag){
             case "BreakableWall":
                 Destroy(hit.collider.gameObject);
                 break;
