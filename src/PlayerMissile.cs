@@ -40,12 +40,12 @@ public class PlayerMissile : Missile
         Vector3 nearest_pos = Vector3.zero;
         foreach(Transform child in enemies.transform){
             // Every child of "Enemies" is expected to have a "body" child.
-            Transform casing = child.Find("body");
-            float distance = Vector3.Distance(casing.position, this.transform.position);
+            Transform body = child.Find("body");
+            float distance = Vector3.Distance(body.position, this.transform.position);
             if(nearest_distance == 0 || distance < nearest_distance)
             {
                 nearest_distance = distance;
-                nearest_pos = casing.position;
+                nearest_pos = body.position;
             }
         }
         distance = nearest_distance;
