@@ -182,7 +182,7 @@ public class AlternativeEnemy : MoveEnemy
     public int CountReflection(Vector3 origin, Vector3 direction, int reflection, string tag)
     {
         int count;
-        if (CheckRay(origin, barrel.transform.forward, reflection, tag))
+        if (CheckRay(origin, direction, reflection, tag))
         {
             count = reflectionCount;
         }
